@@ -102,6 +102,7 @@ namespace ConfigManager
                 flag = false;
             else if (CardType == 3 || CardType == 4 || CardType == 5)
                 flag = true;
+            IsColor = flag;
 
             // count must not exceed the number of message elements, or the child lookup fails.
             for (int i = 0; i < intMessageCount; i++)

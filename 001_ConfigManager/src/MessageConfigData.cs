@@ -48,6 +48,9 @@ namespace ConfigManager
 
         public bool selected = false;
 
+        // The attribute the text was read from, so UpdateNode writes it back there.
+        private string TextAttribute = "text";
+
         [NonSerialized]
         public Object StringBitmap = null;
 
@@ -77,6 +80,7 @@ namespace ConfigManager
                 MsgTxt = node.Attributes["text"].Value.ToString();
             else
                 MsgTxt = node.Attributes["text1"].Value.ToString();
+            TextAttribute = IsColor ? "text" : "text1";
 
             FontName = node.ChildNodes[0].Attributes["name"].Value.ToString();
             FontSize = Convert.ToInt32(node.ChildNodes[0].Attributes["size"].Value);
@@ -103,7 +107,7 @@ namespace ConfigManager
             if (LocalNode == null)
                 return;
 
-            LocalNode.Attributes["text"].Value = MsgTxt.ToString();
+            LocalNode.Attributes[TextAttribute].Value = MsgTxt.ToString();
             
             LocalNode.ChildNodes[0].Attributes["name"].Value = FontName;
             LocalNode.ChildNodes[0].Attributes["size"].Value = FontSize.ToString();

@@ -431,7 +431,7 @@ namespace TxtBmpImageShower
 
                         // Shifting by -rect.X draws the frame taken at AnimationCount back at the
                         // left edge of the window.
-                        DrawLedFromRGBArray(BufferGraphic, rect, -rect.X, 0, -1);
+                        DrawLedFromRGBArray(BufferGraphic, rect, -rect.X, 0, 1);
 
                         AnimationCount += MaxWidth;
                     }
