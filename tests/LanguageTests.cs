@@ -39,4 +39,20 @@ public class LanguageTests
         Assert.Equal("c", toolstrip.Items[2].Text);
         Assert.Equal("Clear all", toolstrip.Items[2].ToolTipText);
     }
+
+    [Fact]
+    public void GroupAfterToolbarStartsAtTheFirstControl()
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml("<Language><ToolStripList><t type=\"1\">Save</t></ToolStripList>" +
+            "<Group text=\"Message\"><c type=\"0\">Text:</c></Group></Language>");
+        Control[] controls = { new GroupBox(), new Label() };
+        ToolStrip toolstrip = new ToolStrip();
+        toolstrip.Items.Add("s");
+
+        new LocalizationManager().LoadLanguage(doc.DocumentElement, new ToolStripMenuItem[0], controls, toolstrip);
+
+        Assert.Equal("Message", controls[0].Text);
+        Assert.Equal("Text:", controls[1].Text);
+    }
 }

@@ -180,4 +180,47 @@ public class ShowerTests
             Assert.Equal(0x80, host.Config.PicReddata[11, 512]);
         }
     }
+
+    [Fact]
+    public void SingleColourAnimationKeepsThePreviewLength()
+    {
+        using (Host host = new Host(1))
+        {
+            host.Shower.CurrentMovingMode = MovingMode.MovingAnimation;
+            host.Shower.PreviewLength = 40;
+            host.Frame();
+            Assert.Equal(40, host.Shower.PreviewLength);
+        }
+    }
+
+    [Fact]
+    public void SquareLaserFillsOnlyTheBeamRow()
+    {
+        using (Host host = new Host(1))
+        {
+            host.Config.MessageConfigDatas[0].DataList.Add(new PixelCordinate(1, 2, 1));
+            host.Config.MessageConfigDatas[0].DataList.Add(new PixelCordinate(0, 4, 1));
+            host.Shower.CurrentMode = BlockMode.Rectangle;
+            host.Shower.CurrentMovingMode = MovingMode.MovingLaser;
+
+            // The first frame moves the beam to column 1.
+            Bitmap bmp = host.Frame();
+            Assert.Equal(Red, Host.Cell(bmp, 0, 4));
+            Assert.Equal(Red, Host.Cell(bmp, 5, 2));
+            Assert.Equal(Black, Host.Cell(bmp, 5, 4));
+        }
+    }
+
+    [Fact]
+    public void MovingModesPaintWithoutConfiguration()
+    {
+        using (Host host = new Host(1))
+        {
+            GlobalManager.ConfigData = null;
+            host.Shower.CurrentMovingMode = MovingMode.MovingLeft;
+            host.Frame();
+            host.Shower.CurrentMovingMode = MovingMode.MovingAnimation;
+            host.Frame();
+        }
+    }
 }

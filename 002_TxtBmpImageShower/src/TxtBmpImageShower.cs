@@ -319,7 +319,7 @@ namespace TxtBmpImageShower
             // The buffer is capped at 512 columns. One extra pixel of width holds the closing grid
             // line. With a 579 x 122 control and BlockSize 10 there are 58 columns, giving a width
             // of 581. vblocks is 13 > 12 rows, giving a height of 12 * 10 + 2 = 122.
-            Bitmap bmpBuffer = new Bitmap(hblocks > 512 ? 512 * BlockSize + 1 : BlockSize * hblocks + 1, vblocks > BlockHeight ? BlockHeight * BlockSize + 2 : vblocks * BlockHeight + 2);            //最终图像输出存储缓冲区，既要逐像素的情况下完全绘制格线，也要在使用预览列数宽度时画预览格线
+            Bitmap bmpBuffer = new Bitmap(hblocks > 512 ? 512 * BlockSize + 1 : BlockSize * hblocks + 1, vblocks > BlockHeight ? BlockHeight * BlockSize + 2 : vblocks * BlockSize + 2);            //最终图像输出存储缓冲区，既要逐像素的情况下完全绘制格线，也要在使用预览列数宽度时画预览格线
             Graphics BufferGraphic = Graphics.FromImage(bmpBuffer);
 
             BufferGraphic.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
@@ -408,7 +408,7 @@ namespace TxtBmpImageShower
                         DrawPixels(ClientRect, ref Maskpartation, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
                 }
             }
-            else
+            else if (ConfigManager.GlobalManager.ConfigData != null)
             {
                 if (IsColor)
                 {
@@ -501,10 +501,9 @@ namespace TxtBmpImageShower
             }
             else
             {
-                // This assignment goes through the property. Its Refresh runs only in MovingStop,
-                // and this method is only reached in MovingAnimation, so no repaint is started
-                // from inside Paint.
-                PreviewLength = 48;
+                // The single-colour frame is 48 columns. This local hides the property, so the
+                // preview length that the host set is left as it was.
+                int PreviewLength = 48;
                 int MaxWidth = (PreviewLength >> 3 << 3) + ((PreviewLength % 8 > 0) ? 8 : 0);
                 // This is the number of columns used in the last byte of a frame, where 0 means
                 // the byte is full. With 48 it is 0.
@@ -748,7 +747,7 @@ namespace TxtBmpImageShower
                             }
                             else if (CurrentMode == BlockMode.Rectangle)
                             {
-                                BufferGraphic.FillEllipse(ShowBrush, new Rectangle((width - SplitCount) * BlockSize, j * BlockSize, BlockSize, BlockSize));
+                                BufferGraphic.FillRectangle(ShowBrush, new Rectangle((width - SplitCount) * BlockSize, j * BlockSize, BlockSize, BlockSize));
                                 BufferGraphic.FillRectangle(ShowBrush, new Rectangle(((width + SplitCount) < PreviewLength ? width + SplitCount : -1) * BlockSize, j * BlockSize, BlockSize, BlockSize));
                             }
 
@@ -879,7 +878,7 @@ namespace TxtBmpImageShower
                                 }
                                 else if (CurrentMode == BlockMode.Rectangle)
                                 {
-                                    BufferGraphic.FillEllipse(ShowBrush, new Rectangle((halfwidth - SplitCount) * BlockSize, i * BlockSize, BlockSize, BlockSize));
+                                    BufferGraphic.FillRectangle(ShowBrush, new Rectangle((halfwidth - SplitCount) * BlockSize, i * BlockSize, BlockSize, BlockSize));
                                     BufferGraphic.FillRectangle(ShowBrush, new Rectangle(((halfwidth + SplitCount) < PreviewLength ? halfwidth + SplitCount : -1) * BlockSize, i * BlockSize, BlockSize, BlockSize));
                                 }
 
@@ -1112,10 +1111,10 @@ namespace TxtBmpImageShower
                             else if (CurrentMode == BlockMode.Rectangle)
                             {
                                 BufferGraphic.FillRectangle(ShowBrush, recttangle);
-                                if (CurrentMovingMode == MovingMode.MovingLaser)
+                                if ((CurrentMovingMode == MovingMode.MovingLaser) && (tempPoint.x == LeserWidth))
                                 {
                                     Rectangle tempLaser = new Rectangle();
-                                    for (int i = tempPoint.x + 1; i < PreviewLength; ++i)
+                                    for (int i = (LeserGrow == 1) ? tempPoint.x + 1 : 0; i < ((LeserGrow == 1) ? PreviewLength : tempPoint.x); ++i)
                                     {
 
                                         tempLaser.Width = recttangle.Width;
@@ -1254,7 +1253,7 @@ namespace TxtBmpImageShower
         {
             if (CurrentMovingMode == MovingMode.MovingStop)        //非运动情况下不运动
                 return;
-            if ((CurrentMovingMode != MovingMode.MovingLoopLamp) && (ConfigManager.GlobalManager.ConfigData.MessageConfigDatas[MsgIndex].LoopLamp == false))        //运动时查看
+            if ((CurrentMovingMode != MovingMode.MovingLoopLamp) && ((ConfigManager.GlobalManager.ConfigData == null) || (ConfigManager.GlobalManager.ConfigData.MessageConfigDatas[MsgIndex].LoopLamp == false)))        //运动时查看
                 return;
 
             Rectangle recttangle = new Rectangle();

@@ -55,8 +55,8 @@ namespace LanLoader
                 }
                 else if (node.Name.ToLower() == "toolstriplist")
                 {
-                    // i is left at the number of items consumed, so a following Group starts at
-                    // that controls index.
+                    // i is set back to 0 after the items, so a following Group starts at the
+                    // first control.
                     i=0;
                     foreach (XmlNode curnode in node.ChildNodes)
                     {
@@ -75,6 +75,7 @@ namespace LanLoader
                             i++;
                         }
                     }
+                    i = 0;
                 }
                 else if(node.Name.ToLower()=="extra")
                 {
