@@ -11,10 +11,6 @@ namespace TxtBmpImageShower
     {
         #region 用户定义的字段和几个事件
 
-        private MaxLenChangeHandler _MaxLenChange;
-        private ImageSizeChangeHandler ImageSizeChange;
-        private Image_MouseClick ControlMouseClick;
-
         private int _MaxLen = 0;    //图像显示的最大长度
         private bool showgrid = true;       //是否显示格线
         private int _BlockWidth = 512;
@@ -46,94 +42,11 @@ namespace TxtBmpImageShower
         public int MsgIndex = 0;    //当前图像索引
         public bool Opening = false;    //判断是否为插入Point的半成品，再次点击则完成Point插入
 
-        /// <summary>
-        /// The handler field is swapped with CompareExchange in a loop. If another thread changed
-        /// it between the read and the swap, the combine is retried, so no subscription is lost.
-        /// </summary>
-        public event MaxLenChangeHandler ImageMaxLenChanged
-        {
-            add
-            {
-                MaxLenChangeHandler handle = _MaxLenChange;
-                MaxLenChangeHandler Isthesame;
-                do
-                {
-                    Isthesame = handle;
-                    MaxLenChangeHandler newHandle = (MaxLenChangeHandler)Delegate.Combine(Isthesame, value);
-                    handle = Interlocked.CompareExchange(ref _MaxLenChange, newHandle, Isthesame);
-                } while (handle != Isthesame);
-            }
-            remove
-            {
-                MaxLenChangeHandler handle = _MaxLenChange;
-                MaxLenChangeHandler Isthesame;
-                do
-                {
-                    Isthesame = handle;
-                    MaxLenChangeHandler newHandle = (MaxLenChangeHandler)Delegate.Remove(Isthesame, value);
-                    handle = Interlocked.CompareExchange(ref _MaxLenChange, newHandle, Isthesame);
-                } while (handle != Isthesame);
-            }
-        }
+        public event MaxLenChangeHandler ImageMaxLenChanged;
 
-        /// <summary>
-        /// This is the same lock-free add and remove as ImageMaxLenChanged.
-        /// </summary>
-        public event ImageSizeChangeHandler ImageSizeChanged
-        {
-            add
-            {
-                ImageSizeChangeHandler handle = ImageSizeChange;
-                ImageSizeChangeHandler Isthesame;
-                do
-                {
-                    Isthesame = handle;
-                    ImageSizeChangeHandler newHandle = (ImageSizeChangeHandler)Delegate.Combine(Isthesame, value);
-                    handle = Interlocked.CompareExchange(ref ImageSizeChange, newHandle, Isthesame);
-                } while (handle != Isthesame);
-            }
-            remove
-            {
-                ImageSizeChangeHandler handle = ImageSizeChange;
-                ImageSizeChangeHandler Isthesame;
-                do
-                {
-                    Isthesame = handle;
-                    ImageSizeChangeHandler newHandle = (ImageSizeChangeHandler)Delegate.Remove(Isthesame, value);
-                    handle = Interlocked.CompareExchange(ref ImageSizeChange, newHandle, Isthesame);
-                } while (handle != Isthesame);
-            }
-        }
+        public event ImageSizeChangeHandler ImageSizeChanged;
 
-        /// <summary>
-        /// This is the same lock-free add and remove, and it is raised from the click handler for
-        /// every click.
-        /// </summary>
-        public event Image_MouseClick ImageClick
-        {
-            add
-            {
-                Image_MouseClick handle = ControlMouseClick;
-                Image_MouseClick Isthesame;
-                do
-                {
-                    Isthesame = handle;
-                    Image_MouseClick newHandle = (Image_MouseClick)Delegate.Combine(Isthesame, value);
-                    handle = Interlocked.CompareExchange(ref ControlMouseClick, newHandle, Isthesame);
-                } while (handle != Isthesame);
-            }
-            remove
-            {
-                Image_MouseClick handle = ControlMouseClick;
-                Image_MouseClick Isthesame;
-                do
-                {
-                    Isthesame = handle;
-                    Image_MouseClick newHandle = (Image_MouseClick)Delegate.Remove(Isthesame, value);
-                    handle = Interlocked.CompareExchange(ref ControlMouseClick, newHandle, Isthesame);
-                } while (handle != Isthesame);
-            }
-        }
+        public event Image_MouseClick ImageClick;
 
         #endregion
 
@@ -201,9 +114,9 @@ namespace TxtBmpImageShower
                 ImageSingleValueEventArgs e = new ImageSingleValueEventArgs();
                 e.Value = _MaxLen;
 
-                if (_MaxLenChange != null)
+                if (ImageMaxLenChanged != null)
                 {
-                    _MaxLenChange(e);
+                    ImageMaxLenChanged(e);
                 }
             }
         }
@@ -276,13 +189,13 @@ namespace TxtBmpImageShower
                 // event reports this value and the row count, not BlockWidth.
                 int leftwidthwithblocknum = Convert.ToInt32(this.Width / BlockSize);
 
-                if (ImageSizeChange != null)
+                if (ImageSizeChanged != null)
                 {
                     ImageSizeEventArgs args = new ImageSizeEventArgs();
                     args.Width = leftwidthwithblocknum;
                     args.Height = BlockHeight;
 
-                    ImageSizeChange(args);
+                    ImageSizeChanged(args);
                 }
 
                 this.Refresh();
@@ -1393,9 +1306,9 @@ namespace TxtBmpImageShower
         {
             // ImageClick is raised for every click, before the mode, button and Opening checks
             // below.
-            if (ControlMouseClick != null)
+            if (ImageClick != null)
             {
-                ControlMouseClick(e);
+                ImageClick(e);
             }
 
             if (IsColor)
