@@ -72,7 +72,7 @@ namespace ConfigManager
         /// </summary>
         public void loadConfigData(XmlNode node)
         {
-            bool flag = false;
+            bool iscolor = false;
             if (node == null)
                 return;
 
@@ -99,15 +99,15 @@ namespace ConfigManager
             // Types 0 to 2 read message text from "text1" and types 3 to 5 from "text". Any other
             // type also uses "text1".
             if (CardType == 0 || CardType == 1 || CardType == 2)
-                flag = false;
+                iscolor = false;
             else if (CardType == 3 || CardType == 4 || CardType == 5)
-                flag = true;
-            IsColor = flag;
+                iscolor = true;
+            IsColor = iscolor;
 
             // count must not exceed the number of message elements, or the child lookup fails.
             for (int i = 0; i < intMessageCount; i++)
             {
-                MessageConfigDatas[i] = new MessageConfigData(node.ChildNodes[4].ChildNodes[i], flag);
+                MessageConfigDatas[i] = new MessageConfigData(node.ChildNodes[4].ChildNodes[i], iscolor);
                 MessageConfigDatas[i].AutoFont = true;
             }
 
@@ -135,50 +135,50 @@ namespace ConfigManager
         {
             // Example: msgindex 2 and x 19 give byte column 1024 + 2 and mask 0x10. Bit 7 is the
             // leftmost pixel of each byte.
-            int mod = msgindex * 512;
+            int msgoffset = msgindex * 512;
 
-            int index0 = x / 8;
-            int index1 = x % 8;
+            int byteindex = x / 8;
+            int bitindex = x % 8;
 
-            byte val1 = (byte)(0x01 << (7 - index1));
-            byte val2 = (byte)(val1 ^ 0xFF);
+            byte mask = (byte)(0x01 << (7 - bitindex));
+            byte clearmask = (byte)(mask ^ 0xFF);
 
             // Bit 2 of colorindex is red, bit 1 green and bit 0 blue. Each plane is either set or
             // cleared, so no earlier colour is left behind. y must be below MaxHeight, and the
             // column must stay below 4096.
             if ((colorindex & 0x04) == 0x04)
-                PicReddata[y, mod + index0] = (byte)(PicReddata[y, mod + index0] | val1);
+                PicReddata[y, msgoffset + byteindex] = (byte)(PicReddata[y, msgoffset + byteindex] | mask);
             else
-                PicReddata[y, mod + index0] = (byte)(PicReddata[y, mod + index0] & val2);
+                PicReddata[y, msgoffset + byteindex] = (byte)(PicReddata[y, msgoffset + byteindex] & clearmask);
 
             if ((colorindex & 0x02) == 0x02)
-                PicGreendata[y, mod + index0] = (byte)(PicGreendata[y, mod + index0] | val1);
+                PicGreendata[y, msgoffset + byteindex] = (byte)(PicGreendata[y, msgoffset + byteindex] | mask);
             else
-                PicGreendata[y, mod + index0] = (byte)(PicGreendata[y, mod + index0] & val2);
+                PicGreendata[y, msgoffset + byteindex] = (byte)(PicGreendata[y, msgoffset + byteindex] & clearmask);
 
             if ((colorindex & 0x01) == 0x01)
-                PicBluedata[y, mod + index0] = (byte)(PicBluedata[y, mod + index0] | val1);
+                PicBluedata[y, msgoffset + byteindex] = (byte)(PicBluedata[y, msgoffset + byteindex] | mask);
             else
-                PicBluedata[y, mod + index0] = (byte)(PicBluedata[y, mod + index0] & val2);
+                PicBluedata[y, msgoffset + byteindex] = (byte)(PicBluedata[y, msgoffset + byteindex] & clearmask);
         }
         /// <summary>
         /// Clears the pixel in all three colour planes. Picdata is left unchanged.
         /// </summary>
         public void DeletePoint(int msgindex, int x, int y)
         {
-            int mod = msgindex * 512;
+            int msgoffset = msgindex * 512;
 
-            int index0 = x / 8;
-            int index1 = x % 8;
+            int byteindex = x / 8;
+            int bitindex = x % 8;
 
-            byte val1 = (byte)(0x01 << (7 - index1));
-            byte val2 = (byte)(val1 ^ 0xFF);
+            byte mask = (byte)(0x01 << (7 - bitindex));
+            byte clearmask = (byte)(mask ^ 0xFF);
 
-            PicReddata[y, mod + index0] = (byte)(PicReddata[y, mod + index0] & val2);
+            PicReddata[y, msgoffset + byteindex] = (byte)(PicReddata[y, msgoffset + byteindex] & clearmask);
 
-            PicGreendata[y, mod + index0] = (byte)(PicGreendata[y, mod + index0] & val2);
+            PicGreendata[y, msgoffset + byteindex] = (byte)(PicGreendata[y, msgoffset + byteindex] & clearmask);
 
-            PicBluedata[y, mod + index0] = (byte)(PicBluedata[y, mod + index0] & val2);
+            PicBluedata[y, msgoffset + byteindex] = (byte)(PicBluedata[y, msgoffset + byteindex] & clearmask);
 
         }
 

@@ -291,7 +291,7 @@ namespace TxtBmpImageShower
             // This is the preview area: PreviewLength columns plus 5 pixels wide and all rows plus
             // 2 pixels high. It is rebuilt on every paint, so the ref Offsets applied to it in
             // DrawPixels never carry over to the next frame.
-            Rectangle Maskpartation = new Rectangle(0, 0, PreviewLength * BlockSize + 5, BlockHeight * BlockSize + 2);
+            Rectangle PreviewArea = new Rectangle(0, 0, PreviewLength * BlockSize + 5, BlockHeight * BlockSize + 2);
 
             if (CurrentMovingMode != MovingMode.MovingAnimation)
             {
@@ -315,10 +315,10 @@ namespace TxtBmpImageShower
                         // all.
                         Pausing = (Pausing == 1) ? 0 : 1;
                         if (Pausing == 0)
-                            DrawPixels(ClientRect, ref Maskpartation, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
+                            DrawPixels(ClientRect, ref PreviewArea, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
                     }
                     else
-                        DrawPixels(ClientRect, ref Maskpartation, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
+                        DrawPixels(ClientRect, ref PreviewArea, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
                 }
             }
             else if (ConfigManager.GlobalManager.ConfigData != null)
@@ -354,8 +354,8 @@ namespace TxtBmpImageShower
                 else
                 {
                     BufferGraphic.FillRectangle(MaskBrush, new Rectangle(PreviewLength * BlockSize, -1, (this.Width - (PreviewLength * BlockSize)), this.Height));
-                    Maskpartation = new Rectangle(0, 0, PreviewLength * BlockSize + 5, BlockHeight * BlockSize + 2);
-                    DrawAnimation(ref Maskpartation, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
+                    PreviewArea = new Rectangle(0, 0, PreviewLength * BlockSize + 5, BlockHeight * BlockSize + 2);
+                    DrawAnimation(ref PreviewArea, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
                 }
             }
 
@@ -371,7 +371,7 @@ namespace TxtBmpImageShower
         /// AnimationCount by a frame width. Past the message length it resets to 0 and draws
         /// nothing for that paint.
         /// </summary>
-        void DrawAnimation(ref Rectangle ClientRect, SolidBrush ShowBrush, ref Rectangle recttangle, int hblocks, int wblocks, Graphics BufferGraphic)
+        void DrawAnimation(ref Rectangle DrawingRect, SolidBrush ShowBrush, ref Rectangle recttangle, int rows, int columns, Graphics BufferGraphic)
         {
             if (IsColor)       //彩色
             {
@@ -469,7 +469,7 @@ namespace TxtBmpImageShower
         /// the points in PixelDrawDatas. MovingStop resets every counter so each effect starts from
         /// its first frame.
         /// </summary>
-        void DrawPixels(Rectangle ControlRect, ref Rectangle DrawingRect, SolidBrush ShowBrush, ref Rectangle recttangle, int hblocks, int wblocks, Graphics BufferGraphic)
+        void DrawPixels(Rectangle ControlRect, ref Rectangle DrawingRect, SolidBrush ShowBrush, ref Rectangle recttangle, int rows, int columns, Graphics BufferGraphic)
         {
             if (IsColor)       //彩色
             {
@@ -868,17 +868,17 @@ namespace TxtBmpImageShower
                                 tempoffset = tempPoint.x - CurrentImageOffset;
                                 if ((tempoffset < 0) || (tempoffset > PreviewLength))
                                     continue;
-                                // hblocks here is BlockHeight, so the movement repeats every 2 *
+                                // rows is BlockHeight, so the movement repeats every 2 *
                                 // BlockHeight steps. With 12 rows and VMoveOffset 5, a point in
                                 // row y is drawn at row y + 7.
-                                recttangle.Y = (tempPoint.y - VMoveOffset % (hblocks << 1) + hblocks) * BlockSize + 1;
+                                recttangle.Y = (tempPoint.y - VMoveOffset % (rows << 1) + rows) * BlockSize + 1;
                                 recttangle.Offset(-CurrentImageOffset * BlockSize, 0);
                                 break;
                             case MovingMode.MovingBottom:
                                 tempoffset = tempPoint.x - CurrentImageOffset;
                                 if ((tempoffset < 0) || (tempoffset > PreviewLength))
                                     continue;
-                                recttangle.Y = (tempPoint.y + VMoveOffset % (hblocks << 1) - hblocks) * BlockSize + 1;
+                                recttangle.Y = (tempPoint.y + VMoveOffset % (rows << 1) - rows) * BlockSize + 1;
                                 recttangle.Offset(-CurrentImageOffset * BlockSize, 0);
                                 break;
                             case MovingMode.MovingSnow:
@@ -1057,8 +1057,8 @@ namespace TxtBmpImageShower
 
             for (int i = 0; i < BlockHeight; ++i)
             {
-                int ColumnCount = LeserWidth % 8;
-                byte val = (byte)(0x01 << (7 - ColumnCount));
+                int ColumnInByte = LeserWidth % 8;
+                byte val = (byte)(0x01 << (7 - ColumnInByte));
                 int PointColorIndex = 0;
                 // Red adds 4, green 2 and blue 1, giving the index into LedColors. Red with green
                 // gives 6, which is (255, 255, 0). Index 0 means all off and is not drawn.
@@ -1119,18 +1119,18 @@ namespace TxtBmpImageShower
                 if (i < 0)
                     continue;
                 int startpos = i / 8;
-                int ColumnCount = i % 8;
+                int ColumnInByte = i % 8;
                 // Column 13 reads byte 1 with mask 0x04.
-                byte val = (byte)(0x01 << (7 - ColumnCount));
+                byte val = (byte)(0x01 << (7 - ColumnInByte));
 
                 for (int j = (top >= 0 ? top : 0); j < bottom && j <= BlockHeight; ++j)
                 {
-                    ActuralDrawFun(BufferGraphic, XOffset, YOffset, recttangle, MsgOffset, PointColorIndex, i, startpos, val, j);
+                    DrawOneLed(BufferGraphic, XOffset, YOffset, recttangle, MsgOffset, PointColorIndex, i, startpos, val, j);
                 }
             }
         }
 
-        void ActuralDrawFun(Graphics BufferGraphic, int XOffset, int YOffset, Rectangle recttangle, int MsgOffset, int PointColorIndex, int Column, int startpos, byte val, int Row)
+        void DrawOneLed(Graphics BufferGraphic, int XOffset, int YOffset, Rectangle recttangle, int MsgOffset, int PointColorIndex, int Column, int startpos, byte val, int Row)
         {
             // The passed-in index is discarded and rebuilt from the three colour planes.
             PointColorIndex = 0;
@@ -1162,7 +1162,7 @@ namespace TxtBmpImageShower
         /// This draws running border lights on every third cell around the preview. It runs only
         /// while moving, and only in MovingLoopLamp mode or when the message has LoopLamp set.
         /// </summary>
-        void DrawLoopLamp(Graphics BufferGraphic, Rectangle rectangle, int hblocks)
+        void DrawLoopLamp(Graphics BufferGraphic, Rectangle rectangle, int rows)
         {
             if (CurrentMovingMode == MovingMode.MovingStop)        //非运动情况下不运动
                 return;
@@ -1179,7 +1179,7 @@ namespace TxtBmpImageShower
                 // run.
                 wstep = LoopStep % 3;
 
-                for (; wstep < hblocks; wstep += 3)
+                for (; wstep < rows; wstep += 3)
                 {
                     recttangle.Width = rectangle.Width;
                     recttangle.Height = rectangle.Height;
@@ -1192,20 +1192,20 @@ namespace TxtBmpImageShower
                 hstep = wstep;
                 // Each side starts from where the previous loop's counter overshot, so the
                 // three-cell spacing carries on around the corner.
-                wstep = hstep - (hblocks - 1);
+                wstep = hstep - (rows - 1);
                 //绘制顶行的增加部分
                 for (; wstep < PreviewLength; wstep += 3)
                 {
                     recttangle.Width = rectangle.Width;
                     recttangle.Height = rectangle.Height;
                     recttangle.X = wstep * BlockSize;
-                    recttangle.Y = (hblocks - 1) * BlockSize;
+                    recttangle.Y = (rows - 1) * BlockSize;
 
                     BufferGraphic.FillEllipse(ShowBrush, recttangle);
                 }
 
                 hstep = wstep;
-                wstep = hblocks - (hstep - PreviewLength + 1);
+                wstep = rows - (hstep - PreviewLength + 1);
                 //绘制右侧一列的增加部分
                 for (; wstep > 0; wstep -= 3)
                 {
@@ -1336,11 +1336,11 @@ namespace TxtBmpImageShower
 
                 int colindex = putoncolwithoffset / 8;
                 int MsgOffset = MsgIndex * 512 + colindex;
-                int MsgIndex_ = putoncolwithoffset % 8;
+                int ColumnInByte = putoncolwithoffset % 8;
                 // Column to bit: byte = column / 8, and bit 7 is the leftmost column of the byte.
                 // Column 13 is byte 1 of the message with mask 0x04. Each message owns 512 bytes
                 // per row, starting at MsgIndex * 512.
-                byte val = (byte)(0x01 << (7 - MsgIndex_));
+                byte val = (byte)(0x01 << (7 - ColumnInByte));
 
                 if ((PutOnRow < 0) || (putoncolwithoffset < 0))
                     return;
@@ -1349,7 +1349,7 @@ namespace TxtBmpImageShower
                 // the last one lit. Column 13 gives (14 / 8 + 1) * 8 = 16. If it equals the
                 // current length, the dot being removed may be the one that set the length, so the
                 // length must be found again.
-                int MaxLen_ = ((putoncolwithoffset + 1) / 8 + (((putoncolwithoffset + 1) % 8) > 0 ? 1 : 0)) * 8;
+                int RoundedLen = ((putoncolwithoffset + 1) / 8 + (((putoncolwithoffset + 1) % 8) > 0 ? 1 : 0)) * 8;
                 if (e.Button == MouseButtons.Left)
                 {
                     PixelDrawDatas.Add(new ConfigManager.PixelCordinate((short)putoncolwithoffset, (short)PutOnRow, (byte)ColorIndex));
@@ -1380,7 +1380,7 @@ namespace TxtBmpImageShower
                         // message. The first byte with a lit bit in any row sets the length to
                         // (byte index + 1) * 8, so a last lit byte at index 3 gives 32. If no byte
                         // is lit the length stays 0. Only Picdata is read.
-                        if (MaxLen_ == _MaxLen)
+                        if (RoundedLen == _MaxLen)
                         {
                             _MaxLen = 0;
                             for (int i = MsgOffset; i >= MsgIndex * 512; --i)
@@ -1432,13 +1432,13 @@ namespace TxtBmpImageShower
 
                 int colindex = putoncolwithoffset / 8;
                 int MsgOffset = MsgIndex * 512 + colindex;
-                int MsgIndex_ = putoncolwithoffset % 8;
-                byte val = (byte)(0x01 << (7 - MsgIndex_));
+                int ColumnInByte = putoncolwithoffset % 8;
+                byte val = (byte)(0x01 << (7 - ColumnInByte));
 
                 if ((PutOnRow < 0) || (putoncolwithoffset < 0))
                     return;
 
-                int MaxLen_ = ((putoncolwithoffset + 1) / 8 + (((putoncolwithoffset + 1) % 8) > 0 ? 1 : 0)) * 8;
+                int RoundedLen = ((putoncolwithoffset + 1) / 8 + (((putoncolwithoffset + 1) % 8) > 0 ? 1 : 0)) * 8;
                 if (e.Button == MouseButtons.Left)
                 {
                     // The dot is added only when its bit is clear, so dragging across a cell
@@ -1470,7 +1470,7 @@ namespace TxtBmpImageShower
                         // This is the same backward rescan as the colour branch. The length is
                         // rebuilt from the last byte of this message that is not empty, in
                         // multiples of eight columns.
-                        if (MaxLen_ == _MaxLen)
+                        if (RoundedLen == _MaxLen)
                         {
                             _MaxLen = 0;
                             for (int i = MsgOffset; i >= MsgIndex * 512; --i)
