@@ -72,17 +72,17 @@ namespace ConfigManager
             if (node == null)
                 return;
 
-            MsgName = node.Attributes["name"].Value.ToString();
+            MsgName = node.Attributes["name"].Value;
 
             // IsColor chooses which attribute supplies the text, so each card family reads its own
             // copy of the message.
             if (IsColor)
-                MsgTxt = node.Attributes["text"].Value.ToString();
+                MsgTxt = node.Attributes["text"].Value;
             else
-                MsgTxt = node.Attributes["text1"].Value.ToString();
+                MsgTxt = node.Attributes["text1"].Value;
             TextAttribute = IsColor ? "text" : "text1";
 
-            FontName = node.ChildNodes[0].Attributes["name"].Value.ToString();
+            FontName = node.ChildNodes[0].Attributes["name"].Value;
             FontSize = Convert.ToInt32(node.ChildNodes[0].Attributes["size"].Value);
             Bold = Convert.ToBoolean(node.ChildNodes[0].Attributes["bold"].Value);
             Italic = Convert.ToBoolean(node.ChildNodes[0].Attributes["italic"].Value);

@@ -27,7 +27,7 @@ namespace LanLoader
                 }
                 else if (node.Name == "Group")
                 {
-                    controls[i++].Text = node.Attributes["text"].Value.ToString();
+                    controls[i++].Text = node.Attributes["text"].Value;
                     foreach (XmlNode curnode in node.ChildNodes)
                     {
                         // A child of unknown type advances nothing, and a missing type attribute

@@ -91,7 +91,7 @@ namespace TxtBmpImageShower
             ShowBrush = new SolidBrush(BmpShowColor);
             MaskBrush = new SolidBrush(SystemColors.Control);
 
-            for (int i = 0; i < 8; ++i)
+            for (int i = 0; i < LedBrushes.Length; ++i)
             {
                 LedBrushes[i] = new SolidBrush(LedColors[i]);
             }
@@ -187,7 +187,7 @@ namespace TxtBmpImageShower
 
                 // This is the number of whole columns that fit the width: 579 / 10 gives 57. The
                 // event reports this value and the row count, not BlockWidth.
-                int leftwidthwithblocknum = Convert.ToInt32(this.Width / BlockSize);
+                int leftwidthwithblocknum = this.Width / BlockSize;
 
                 if (ImageSizeChanged != null)
                 {
@@ -225,10 +225,8 @@ namespace TxtBmpImageShower
             Rectangle ClientRect = new Rectangle(0, 0, this.Width, this.Height);
             Rectangle recttangle = new Rectangle(0, 0, 0, 0);
 
-            // Used to ony redraw the region specified.
-            RectangleF rec = e.Graphics.ClipBounds;
-            int vblocks = Convert.ToInt32(ClientRect.Height / BlockSize) + 1;
-            int hblocks = Convert.ToInt32(ClientRect.Width / BlockSize) + 1;
+            int vblocks = ClientRect.Height / BlockSize + 1;
+            int hblocks = ClientRect.Width / BlockSize + 1;
             // The buffer is capped at 512 columns. One extra pixel of width holds the closing grid
             // line. With a 579 x 122 control and BlockSize 10 there are 58 columns, giving a width
             // of 581. vblocks is 13 > 12 rows, giving a height of 12 * 10 + 2 = 122.
@@ -388,7 +386,7 @@ namespace TxtBmpImageShower
                                 // Picdata holds one bit per dot, indexed [row, byte].
                                 // AnimationCount / 8 turns the column position into a byte, so
                                 // AnimationCount is always a multiple of eight here.
-                                if ((ConfigManager.GlobalManager.ConfigData.Picdata[i, j + MsgOffset + AnimationCount / 8] & (byte)(0x01 << k)) != 0)
+                                if ((ConfigManager.GlobalManager.ConfigData.Picdata[i, j + MsgOffset + AnimationCount / 8] & (0x01 << k)) != 0)
                                 {
                                     recttangle.X = (j * 8 + (7 - k)) * BlockSize + 1;
                                     recttangle.Y = i * BlockSize + 1;
@@ -436,7 +434,7 @@ namespace TxtBmpImageShower
                                 // bits 7 down to 3 of the last byte are drawn.
                                 if ((j == (MaxWidth >> 3) - 1) && (MaxColumnCount > 0) && ((8 - k) > MaxColumnCount))
                                     break;
-                                if ((ConfigManager.GlobalManager.ConfigData.Picdata[i, j + MsgOffset + AnimationCount / 8] & (byte)(0x01 << k)) != 0)
+                                if ((ConfigManager.GlobalManager.ConfigData.Picdata[i, j + MsgOffset + AnimationCount / 8] & (0x01 << k)) != 0)
                                 {
                                     recttangle.X = (j * 8 + (7 - k)) * BlockSize + 1;
                                     recttangle.Y = i * BlockSize + 1;
@@ -520,8 +518,7 @@ namespace TxtBmpImageShower
                         // right as HMoveOffset grows.
                         DrawingRect.Offset(DrawingRect.X + (_MaxLen - HMoveOffset) * BlockSize, 0);
                         HMoveOffset += HMoveInterval;
-                        int right = DrawingRect.X;
-                        right /= BlockSize;
+                        int right = DrawingRect.X / BlockSize;
                         DrawLedFromRGBArray(BufferGraphic, DrawingRect, (-right) * BlockSize, 0, 1);
 
                         if (HMoveOffset > _MaxLen + PreviewLength)
@@ -1099,18 +1096,13 @@ namespace TxtBmpImageShower
         /// </summary>
         void DrawLedFromRGBArray(Graphics BufferGraphic, Rectangle DrawingRect, int XOffset, int YOffset, int LeftorRight)
         {
-            int left = DrawingRect.X;
-            int top = DrawingRect.Y;
-
-
-            left = left / BlockSize;
+            int left = DrawingRect.X / BlockSize;
             int right = (LeftorRight == -1 ? DrawingRect.Width : DrawingRect.Right) / BlockSize;
-            top = top / BlockSize;
+            int top = DrawingRect.Y / BlockSize;
             int bottom = DrawingRect.Bottom / BlockSize;
 
             Rectangle recttangle = new Rectangle(0, 0, BlockSize - 1, BlockSize - 1);
             int MsgOffset = MsgIndex * 512;
-            int PointColorIndex = 0;
 
             // Columns stop at 4096, eight bits for each of the 512 bytes of a message, and rows
             // stop at BlockHeight. Negative starting cells are clamped to 0.
@@ -1125,15 +1117,14 @@ namespace TxtBmpImageShower
 
                 for (int j = (top >= 0 ? top : 0); j < bottom && j <= BlockHeight; ++j)
                 {
-                    DrawOneLed(BufferGraphic, XOffset, YOffset, recttangle, MsgOffset, PointColorIndex, i, startpos, val, j);
+                    DrawOneLed(BufferGraphic, XOffset, YOffset, recttangle, MsgOffset, i, startpos, val, j);
                 }
             }
         }
 
-        void DrawOneLed(Graphics BufferGraphic, int XOffset, int YOffset, Rectangle recttangle, int MsgOffset, int PointColorIndex, int Column, int startpos, byte val, int Row)
+        void DrawOneLed(Graphics BufferGraphic, int XOffset, int YOffset, Rectangle recttangle, int MsgOffset, int Column, int startpos, byte val, int Row)
         {
-            // The passed-in index is discarded and rebuilt from the three colour planes.
-            PointColorIndex = 0;
+            int PointColorIndex = 0;
             if ((ConfigManager.GlobalManager.ConfigData.PicReddata[Row, MsgOffset + startpos] & val) == val)
                 PointColorIndex += 4;
             if ((ConfigManager.GlobalManager.ConfigData.PicGreendata[Row, MsgOffset + startpos] & val) == val)
