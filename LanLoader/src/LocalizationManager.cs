@@ -89,12 +89,5 @@ namespace LanLoader
                 
             }
         }
-
-        public LocalizationManager()
-        {
-           
-
-        }
-
     }
 }

@@ -352,7 +352,6 @@ namespace TxtBmpImageShower
                 else
                 {
                     BufferGraphic.FillRectangle(MaskBrush, new Rectangle(PreviewLength * BlockSize, -1, (this.Width - (PreviewLength * BlockSize)), this.Height));
-                    PreviewArea = new Rectangle(0, 0, PreviewLength * BlockSize + 5, BlockHeight * BlockSize + 2);
                     DrawAnimation(ref PreviewArea, ShowBrush, ref recttangle, BlockHeight, hblocks, BufferGraphic);
                 }
             }
@@ -508,7 +507,6 @@ namespace TxtBmpImageShower
                         if (HMoveOffset >= _MaxLen + PreviewLength)
                         {
                             HMoveOffset = 0;
-                            break;
                         }
                         break;
                     case MovingMode.MovingRight:
@@ -524,7 +522,6 @@ namespace TxtBmpImageShower
                         if (HMoveOffset > _MaxLen + PreviewLength)
                         {
                             HMoveOffset = 0;
-                            break;
                         }
 
                         break;
@@ -554,7 +551,6 @@ namespace TxtBmpImageShower
                         if (VMoveOffset > BlockHeight + BlockHeight)
                         {
                             VMoveOffset = 0;
-                            break;
                         }
 
                         break;
